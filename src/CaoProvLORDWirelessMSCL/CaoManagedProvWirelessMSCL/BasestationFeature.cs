@@ -667,7 +667,7 @@ namespace CaoProvLORDWirelessMSCL
 
             // 無線子機からのデータを収集するタスク
             CancellationToken cancelToken = this.cancellationToken.Token;
-            this.task = Task.Factory.StartNew(() => CollectData(this, cancelToken), cancelToken);
+            this.task = Task.Factory.StartNew(() => CollectData(this, cancelToken));
         }
 
         public void StopCollectingData()
