@@ -265,7 +265,7 @@ namespace CaoProvLORDWirelessMSCL
                 {
                     Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorInvalidSamplingRate);
                 }
-                if (!Enum.TryParse(rate.ToString(), out wirelessSampleRate))
+                if (!Enum.TryParse(rate.ToString(), out wirelessSampleRate) || !Enum.IsDefined(typeof(mscl.WirelessTypes.WirelessSampleRate), wirelessSampleRate))
                 {
                     Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorInvalidSamplingRate);
                 }

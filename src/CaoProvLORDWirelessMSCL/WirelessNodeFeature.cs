@@ -48,8 +48,14 @@ namespace CaoProvLORDWirelessMSCL
                 config.sampleRate(sampleRate);
 
                 isApplayConfig = false;
-                MSCLNode.applyConfig(config);
-                config.Dispose();
+                try
+                {
+                    MSCLNode.applyConfig(config);
+                }
+                finally
+                {
+                    config.Dispose();
+                }
                 isApplayConfig = true;
             }
         }
@@ -164,12 +170,18 @@ namespace CaoProvLORDWirelessMSCL
         public void SetSamplingRate(uint sampleRate)
         {
             WirelessTypes.WirelessSampleRate sp = WirelessTypes.WirelessSampleRate.SMPL_1_Minute;
-            if (Enum.TryParse<WirelessTypes.WirelessSampleRate>(sampleRate.ToString(), out sp))
+            if (Enum.TryParse<WirelessTypes.WirelessSampleRate>(sampleRate.ToString(), out sp) && Enum.IsDefined(typeof(WirelessTypes.WirelessSampleRate), sp))
             {
                 WirelessNodeConfig config = new WirelessNodeConfig();
                 config.sampleRate(sp);
-                this.MSCLNode.applyConfig(config);
-                config.Dispose();
+                try
+                {
+                    this.MSCLNode.applyConfig(config);
+                }
+                finally
+                {
+                    config.Dispose();
+                }
                 return;
             }
             Marshal.ThrowExceptionForHR(Errors.HRES_VRL_EXT_SAMPLING_RANGEOVER);

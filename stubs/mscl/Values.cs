@@ -139,10 +139,16 @@ namespace mscl
 
     public class DataSweeps : List<DataSweep>
     {
+        public void Dispose()
+        {
+        }
     }
 
     public class Bytes : List<byte>
     {
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
@@ -238,6 +244,10 @@ namespace mscl
         public ushort as_uint16At(ushort row, ushort column) { return (ushort)this.values.GetValue(row, column); }
 
         public byte as_uint8At(ushort row, ushort column) { return (byte)this.values.GetValue(row, column); }
+
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
@@ -263,6 +273,10 @@ namespace mscl
         public ushort as_uint16At(ushort index) { return (ushort)this.values.GetValue(index); }
 
         public byte as_uint8At(ushort index) { return (byte)this.values.GetValue(index); }
+
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
@@ -270,6 +284,9 @@ namespace mscl
     /// </summary>
     public class RfSweep : Dictionary<uint, short>
     {
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>

@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using mscl;
 using Xunit;
 
@@ -65,14 +68,17 @@ namespace CaoProvLORDWirelessMSCL.Tests
         public void Connect_RefusesAStationInUse(bool serial)
         {
             SimulatedBaseStation station = Engine.Station(serial);
+            Engine.Connect(station).Disconnect();
             CaoManagedProvController first = Engine.Connect(station);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
 
             Assert.Equal(unchecked((int)0x80110006), Engine.HResult(() => Engine.Connect(station)));
             first.Disconnect();
         }
 
         [Fact]
-        public void Disconnect_SetsTheJoinedNodesIdleAndFreesTheStation()
+        public async Task Disconnect_SetsTheJoinedNodesIdleAndFreesTheStation()
         {
             SimulatedBaseStation station = Engine.Station();
             CaoManagedProvController controller = Engine.Connect(station, ", IsBroadcastSetToIdle=0");
@@ -85,6 +91,7 @@ namespace CaoProvLORDWirelessMSCL.Tests
             Assert.Equal(DeviceState.UNKNOWN, station.Nodes[1].State);
             Assert.Null(controller.BaseStationFeature);
             Engine.Connect(station).Disconnect();
+            await Task.Factory.StartNew(() => Engine.Connect(station).Disconnect(), TaskCreationOptions.LongRunning);
         }
 
         [Fact]
@@ -122,6 +129,32 @@ namespace CaoProvLORDWirelessMSCL.Tests
             Assert.True((float)controller.AddVariable("@NETWORKCAPACITY", "").Value > 0);
             Assert.Equal(new ushort[] { 0, 0 }, controller.Execute("BROADCASTSETTOIDLE", null));
             Assert.Equal(unchecked((int)0x80111003), Engine.HResult(() => controller.Execute("StartSampling", null)));
+            controller.Disconnect();
+        }
+
+        [Theory]
+        [InlineData("SyncStartSampling", (ushort)1)]
+        [InlineData("BroadcastSettoIdle", (ushort)0)]
+        public async Task Commands_WaitForANodeThatFollowsLate(string command, ushort state)
+        {
+            SimulatedBaseStation station = Engine.Station();
+            CaoManagedProvController controller = Engine.Connect(station, ", Timeout=2000");
+            controller.AddExtension("Node1", "AddressNo=1");
+            controller.AddExtension("Node3", "AddressNo=3");
+            BaseStation baseStation = controller.BaseStationFeature.MSCLBaseStation;
+            Task late = Task.Factory.StartNew(() =>
+            {
+                Thread.Sleep(200);
+                station.Nodes.Add(new SimulatedNode(3) { ActiveChannels = new ChannelMask(1) });
+                SyncSamplingNetwork network = new SyncSamplingNetwork(baseStation);
+                network.addNode(new WirelessNode(3, baseStation));
+                if (state == 1) { network.startSampling(); } else { new WirelessNode(3, baseStation).setToIdle(); }
+            }, TaskCreationOptions.LongRunning);
+            Stopwatch watch = Stopwatch.StartNew();
+
+            Assert.Equal(new[] { state, state }, controller.Execute(command, null));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 1500);
+            await late;
             controller.Disconnect();
         }
 

@@ -42,6 +42,11 @@ namespace CaoProvLORDWirelessMSCL
         private const int ErrorInitializeSampling = unchecked((int)0x80111002);
 
         /// <summary>
+        /// 状態確認の間隔（ミリ秒）
+        /// </summary>
+        private const int StatusPollingInterval = 10;
+
+        /// <summary>
         /// データ収集タスク
         /// </summary>
         private Task task;
@@ -201,6 +206,7 @@ namespace CaoProvLORDWirelessMSCL
             if (!deviceLists.ContainsKey(string.Format("COM{0}", serialConnectInfo.ComPortNo)))
             {
                 // Not Hit
+                deviceLists.Dispose();
                 Marshal.ThrowExceptionForHR(ErrorConnectionFailed);
             }
 
@@ -294,10 +300,20 @@ namespace CaoProvLORDWirelessMSCL
                 // 排他制御を開放
                 if (g_baseStationManager.TryGetValue(this.connectString, out mutex))
                 {
+                    try
+                    {
+                        mutex.ReleaseMutex();
+                    }
+                    catch (ApplicationException)
+                    {
+                        // 接続したスレッド以外からは開放できない
+                    }
+
                     mutex.Dispose();
                     mutex = null;
                     // 管理テーブルから削除
                     g_baseStationManager.Remove(this.connectString);
+                    this.connectString = string.Empty;
                 }
             }
 
@@ -449,10 +465,11 @@ namespace CaoProvLORDWirelessMSCL
             List<DeviceState> deviceStateList = new List<DeviceState>();
 
             long timeout = this.Timeout;
+            Stopwatch tempWatch = new Stopwatch();
+            tempWatch.Start();
             while (true)
             {
-                Stopwatch tempWatch = new Stopwatch();
-                tempWatch.Start();
+                isStatus = true;
                 deviceStateList = this.GetDeviceStates();
                 foreach (DeviceState iterator in deviceStateList)
                 {
@@ -467,14 +484,12 @@ namespace CaoProvLORDWirelessMSCL
                     break;
                 }
 
-                tempWatch.Stop();
-                timeout -= tempWatch.ElapsedTicks;
-                if (timeout < 0)
+                if (tempWatch.ElapsedMilliseconds > timeout)
                 {
                     break;
                 }
 
-                Thread.Sleep((int)timeout);
+                Thread.Sleep(StatusPollingInterval);
             }
 
             return deviceStateList;
@@ -507,10 +522,11 @@ namespace CaoProvLORDWirelessMSCL
             bool isStatus = true;
             List<DeviceState> deviceStateList = new List<DeviceState>();
             long timeout = this.Timeout;
+            Stopwatch tempWatch = new Stopwatch();
+            tempWatch.Start();
             while (true)
             {
-                Stopwatch tempWatch = new Stopwatch();
-                tempWatch.Start();
+                isStatus = true;
                 deviceStateList = this.GetDeviceStates();
 
                 foreach (DeviceState iterator in deviceStateList)
@@ -526,14 +542,12 @@ namespace CaoProvLORDWirelessMSCL
                     break;
                 }
 
-                tempWatch.Stop();
-                timeout -= tempWatch.ElapsedTicks;
-                if (timeout < 0)
+                if (tempWatch.ElapsedMilliseconds > timeout)
                 {
                     break;
                 }
 
-                Thread.Sleep((int)timeout);
+                Thread.Sleep(StatusPollingInterval);
             }
 
             return deviceStateList;
@@ -709,7 +723,8 @@ namespace CaoProvLORDWirelessMSCL
                 }
                 catch (Exception)
                 {
-                    // 正常動作にてTimeout Exceptionが発生することがあるので継続
+                    // 正常動作にてTimeout Exceptionが発生することがあるので周期を待って継続
+                    Thread.Sleep((int)basestationFeature.DataCollectionCycleTime);
                     continue;
                 }
 
@@ -745,6 +760,8 @@ namespace CaoProvLORDWirelessMSCL
                         }
                     }
                 }
+
+                buffer.Dispose();
 
                 bufferSpanTempWatch.Stop();
                 long span = basestationFeature.DataCollectionCycleTime - bufferSpanTempWatch.ElapsedMilliseconds;

@@ -274,7 +274,7 @@ namespace ConnOptParser
                     int iDestPort;
                     if (!int.TryParse(strDestPort, out iDestPort))
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     pife.DestPort = iDestPort;
                     flag |= PARAM_ETH_DESTPORT;
@@ -295,7 +295,7 @@ namespace ConnOptParser
                     int iSrcPort;
                     if (!int.TryParse(strSrcPort, out iSrcPort))
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     pife.SrcPort = iSrcPort;
                     flag |= PARAM_ETH_SRCPORT;
@@ -334,7 +334,7 @@ namespace ConnOptParser
                     int baudRate;
                     if (!int.TryParse(strBaudRate, out baudRate))
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     pic.BaudRate = baudRate;
                     flag = flag | PARAM_COM_BAUDRATE;
@@ -361,7 +361,7 @@ namespace ConnOptParser
                     int dataBits;
                     if (!int.TryParse(strDataBits, out dataBits))
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     pic.DataBits = dataBits;
                     flag = flag | PARAM_COM_DATABIT;
@@ -371,9 +371,9 @@ namespace ConnOptParser
                 if (!string.IsNullOrEmpty(strStopBits))
                 {
                     double stopBits;
-                    if (!double.TryParse(strStopBits, out stopBits))    // out double にしたのはDotNetのバグ低位回避
+                    if (!double.TryParse(strStopBits, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out stopBits))    // out double にしたのはDotNetのバグ低位回避
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     if (stopBits == 1.0) { pic.StopBits = StopBits.One; }
                     else if (stopBits == 1.5) { pic.StopBits = StopBits.OnePointFive; }
@@ -388,7 +388,7 @@ namespace ConnOptParser
                     int flow;
                     if (!int.TryParse(strFlow, out flow))
                     {
-                        throw new AggregateException();
+                        throw new OverflowException();
                     }
                     pic.Flow = (Handshake)flow;
                     flag = flag | PARAM_COM_FLAW;

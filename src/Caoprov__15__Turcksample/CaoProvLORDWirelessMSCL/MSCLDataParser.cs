@@ -22,6 +22,7 @@ namespace CaoProvLORDWirelessMSCL
                         bytesList.Add(b);
                     }
                     result = bytesList.ToArray();
+                    bytes.Dispose();
                     break;
                 case(mscl.ValueType._WT_CHANNEL_MASK):
                     mscl.ChannelMask chanMask = dataPoint.as_ChannelMask();
@@ -54,10 +55,12 @@ namespace CaoProvLORDWirelessMSCL
                 case(mscl.ValueType._WT_MATRIX):
                     mscl.Matrix matrix = dataPoint.as_Matrix();
                     result = ConvertMatrixToObject(matrix);
+                    matrix.Dispose();
                     break;
                 case (mscl.ValueType._WT_RF_SWEEP):
                     mscl.RfSweep rfSweep = dataPoint.as_RfSweep();
                     result = ConvertRfSweepToObject(rfSweep);
+                    rfSweep.Dispose();
                     break;
                 case (mscl.ValueType._WT_STRING):
                     result = dataPoint.as_string();
@@ -83,6 +86,7 @@ namespace CaoProvLORDWirelessMSCL
                 case(mscl.ValueType._WT_VECTOR):
                     mscl.Vector vector = dataPoint.as_Vector();
                     result = ConvertVectorToObject(vector);
+                    vector.Dispose();
                     break;
 
             }
