@@ -19,7 +19,7 @@ namespace CaoProvLORDWirelessMSCL
         /// <summary>
         /// メモリ使用量の上限
         /// </summary>
-        public const long MAX_CAPACITY_MEMMROY = 200000000L;
+        public const long MAX_CAPACITY_MEMORY = 200000000L;
 
         /// <summary>
         /// リソース使用中エラー
@@ -66,7 +66,7 @@ namespace CaoProvLORDWirelessMSCL
             Timeout = 300;
             DataCollectionCycleTime = 10;
             IsBroadcastToIdle = true;
-            WirelessNodeFeatureManeger = new Dictionary<uint, WirelessNodeFeature>();
+            WirelessNodeFeatureManager = new Dictionary<uint, WirelessNodeFeature>();
             this.cancellationToken = new CancellationTokenSource();
             this.onMessage = new FireOnMessages(onMessageAction);
         }
@@ -88,9 +88,9 @@ namespace CaoProvLORDWirelessMSCL
 
         public BaseStation MSCLBaseStation { get; private set; }
 
-        public SyncSamplingNetwork MSCLSmapling { get; private set; }
+        public SyncSamplingNetwork MSCLSampling { get; private set; }
 
-        public Dictionary<uint, WirelessNodeFeature> WirelessNodeFeatureManeger { get; private set; }
+        public Dictionary<uint, WirelessNodeFeature> WirelessNodeFeatureManager { get; private set; }
 
         public uint Timeout { get; private set; }
 
@@ -260,7 +260,7 @@ namespace CaoProvLORDWirelessMSCL
                 // ブロードキャストIDE
                 if (this.IsBroadcastToIdle)
                 {
-                    this.BroadcasrSetToIdle();
+                    this.BroadcastSetToIdle();
                 }
             }
             else
@@ -270,7 +270,7 @@ namespace CaoProvLORDWirelessMSCL
             }
 
             // SyncSampling
-            this.MSCLSmapling = new SyncSamplingNetwork(this.MSCLBaseStation);
+            this.MSCLSampling = new SyncSamplingNetwork(this.MSCLBaseStation);
             return isConnect;
         }
 
@@ -284,12 +284,12 @@ namespace CaoProvLORDWirelessMSCL
             // wireless node
             lock (this.wirelessListLockObject)
             {
-                foreach (WirelessNodeFeature feature in this.WirelessNodeFeatureManeger.Values)
+                foreach (WirelessNodeFeature feature in this.WirelessNodeFeatureManager.Values)
                 {
                     feature.Dispose();
                 }
 
-                this.WirelessNodeFeatureManeger.Clear();
+                this.WirelessNodeFeatureManager.Clear();
             }
 
             Mutex mutex = null;
@@ -444,15 +444,15 @@ namespace CaoProvLORDWirelessMSCL
         /// <returns></returns>
         public float GetNetworkCapacity()
         {
-            this.MSCLSmapling.refresh();
-            return this.MSCLSmapling.percentBandwidth();
+            this.MSCLSampling.refresh();
+            return this.MSCLSampling.percentBandwidth();
         }
 
         /// <summary>
         /// ベースステーションにブロードキャストアイドル
         /// </summary>
         /// <returns></returns>
-        public List<DeviceState> BroadcasrSetToIdle(bool isSync = false)
+        public List<DeviceState> BroadcastSetToIdle(bool isSync = false)
         {
             SetToIdleStatus setToIdleStatus = this.MSCLBaseStation.broadcastSetToIdle();
             setToIdleStatus.Dispose();
@@ -501,17 +501,17 @@ namespace CaoProvLORDWirelessMSCL
         /// <returns></returns>
         public List<DeviceState> SyncStartSampling()
         {
-            this.MSCLSmapling.refresh();
-            if (this.MSCLSmapling.percentBandwidth() > 100)
+            this.MSCLSampling.refresh();
+            if (this.MSCLSampling.percentBandwidth() > 100)
             {
                 // サンプリング開始時点で帯域が１００をオーバーしていたら Start Sampling Error
                 Marshal.ThrowExceptionForHR(ErrorInitializeSampling);
             }
 
-            if (this.MSCLSmapling.ok())
+            if (this.MSCLSampling.ok())
             {
-                this.MSCLSmapling.applyConfiguration();
-                this.MSCLSmapling.startSampling();
+                this.MSCLSampling.applyConfiguration();
+                this.MSCLSampling.startSampling();
             }
             else
             {
@@ -558,10 +558,10 @@ namespace CaoProvLORDWirelessMSCL
         /// </summary>
         /// <param name="addressNo"></param>
         /// <returns></returns>
-        public bool EntrySyncSampling(uint addressNo, out bool isApplayConfig)
+        public bool EntrySyncSampling(uint addressNo, out bool isApplyConfig)
         {
             bool isExist = false;
-            isApplayConfig = false;
+            isApplyConfig = false;
             WirelessNodeConfig nodeConfig = new WirelessNodeConfig();
             try
             {
@@ -570,7 +570,7 @@ namespace CaoProvLORDWirelessMSCL
                 WirelessNodeFeature feature;
                 lock (this.wirelessListLockObject)
                 {
-                    if (this.WirelessNodeFeatureManeger.TryGetValue(addressNo, out feature))
+                    if (this.WirelessNodeFeatureManager.TryGetValue(addressNo, out feature))
                     {
                         if (feature.GetEntry() == true)
                         {
@@ -578,9 +578,9 @@ namespace CaoProvLORDWirelessMSCL
                         }
 
                         feature.MSCLNode.applyConfig(nodeConfig);
-                        isApplayConfig = true;
-                        this.MSCLSmapling.addNode(feature.MSCLNode);
-                        this.MSCLSmapling.refresh();
+                        isApplyConfig = true;
+                        this.MSCLSampling.addNode(feature.MSCLNode);
+                        this.MSCLSampling.refresh();
                         isExist = true;
                     }
                 }
@@ -602,13 +602,13 @@ namespace CaoProvLORDWirelessMSCL
         /// <param name="addressNo"></param>
         public void LeaveSyncSampling(uint addressNo)
         {
-            if (this.MSCLSmapling != null)
+            if (this.MSCLSampling != null)
             {
                 lock (this.wirelessListLockObject)
                 {
-                    if (this.WirelessNodeFeatureManeger.ContainsKey(addressNo))
+                    if (this.WirelessNodeFeatureManager.ContainsKey(addressNo))
                     {
-                        this.MSCLSmapling.removeNode(addressNo);
+                        this.MSCLSampling.removeNode(addressNo);
                     }
                 }
             }
@@ -622,19 +622,19 @@ namespace CaoProvLORDWirelessMSCL
         {
             lock (this.wirelessListLockObject)
             {
-                if (!this.WirelessNodeFeatureManeger.ContainsKey(addressNo))
+                if (!this.WirelessNodeFeatureManager.ContainsKey(addressNo))
                 {
-                    this.WirelessNodeFeatureManeger.Add(addressNo, wirelessNodeFeature);
+                    this.WirelessNodeFeatureManager.Add(addressNo, wirelessNodeFeature);
 
-                    var sortedDict = from entry in this.WirelessNodeFeatureManeger orderby entry.Key ascending select entry;
-                    Dictionary<uint, WirelessNodeFeature> newWirelessNodeFeatureManeger = new Dictionary<uint, WirelessNodeFeature>();
+                    var sortedDict = from entry in this.WirelessNodeFeatureManager orderby entry.Key ascending select entry;
+                    Dictionary<uint, WirelessNodeFeature> newWirelessNodeFeatureManager = new Dictionary<uint, WirelessNodeFeature>();
                     foreach (var iterator in sortedDict)
                     {
-                        newWirelessNodeFeatureManeger.Add(iterator.Key, iterator.Value);
+                        newWirelessNodeFeatureManager.Add(iterator.Key, iterator.Value);
                     }
 
-                    this.WirelessNodeFeatureManeger.Clear();
-                    this.WirelessNodeFeatureManeger = newWirelessNodeFeatureManeger;
+                    this.WirelessNodeFeatureManager.Clear();
+                    this.WirelessNodeFeatureManager = newWirelessNodeFeatureManager;
                     return true;
                 }
             }
@@ -650,9 +650,9 @@ namespace CaoProvLORDWirelessMSCL
         {
             lock (this.wirelessListLockObject)
             {
-                if (this.WirelessNodeFeatureManeger.ContainsKey(addressNo))
+                if (this.WirelessNodeFeatureManager.ContainsKey(addressNo))
                 {
-                    this.WirelessNodeFeatureManeger.Remove(addressNo);
+                    this.WirelessNodeFeatureManager.Remove(addressNo);
                 }
             }
         }
@@ -666,7 +666,7 @@ namespace CaoProvLORDWirelessMSCL
             List<DeviceState> deviceStateList = new List<DeviceState>();
             lock (this.wirelessListLockObject)
             {
-                foreach (WirelessNodeFeature feature in this.WirelessNodeFeatureManeger.Values)
+                foreach (WirelessNodeFeature feature in this.WirelessNodeFeatureManager.Values)
                 {
                     deviceStateList.Add(feature.GetLastStatus());
                 }
@@ -701,13 +701,13 @@ namespace CaoProvLORDWirelessMSCL
         /// 入力を管理するタスク
         /// </summary>
         /// <param name="basestationFeature"></param>
-        /// <param name="cancellToken"></param>
-        private static void CollectData(BasestationFeature basestationFeature, CancellationToken cancellToken)
+        /// <param name="cancelToken"></param>
+        private static void CollectData(BasestationFeature basestationFeature, CancellationToken cancelToken)
         {
             while (true)
             {
                 // タスク終了の指示があれば終了する
-                if (cancellToken.IsCancellationRequested)
+                if (cancelToken.IsCancellationRequested)
                 {
                     return;
                 }
@@ -730,7 +730,7 @@ namespace CaoProvLORDWirelessMSCL
 
                 // #24 スレッドごと複数インスタンスで使用しているMSCLのリソースリーク対応
                 long capacity = Environment.WorkingSet;
-                if (capacity > MAX_CAPACITY_MEMMROY)
+                if (capacity > MAX_CAPACITY_MEMORY)
                 {
                     lock (g_messageLockObj)
                     {
@@ -738,7 +738,7 @@ namespace CaoProvLORDWirelessMSCL
                     }
                 }
 
-                if (cancellToken.IsCancellationRequested)
+                if (cancelToken.IsCancellationRequested)
                 {
                     return;
                 }
@@ -754,7 +754,7 @@ namespace CaoProvLORDWirelessMSCL
                     WirelessNodeFeature feature;
                     lock (basestationFeature.wirelessListLockObject)
                     {
-                        if (basestationFeature.WirelessNodeFeatureManeger.TryGetValue(addressNo, out feature))
+                        if (basestationFeature.WirelessNodeFeatureManager.TryGetValue(addressNo, out feature))
                         {
                             feature.SetChannelData(timeStamp, ch);
                         }
@@ -814,7 +814,7 @@ namespace CaoProvLORDWirelessMSCL
                 foreach (uint addressNo in channelDataCount.Keys)
                 {
                     WirelessNodeFeature feature;
-                    if (basestationFeature.WirelessNodeFeatureManeger.TryGetValue(addressNo, out feature))
+                    if (basestationFeature.WirelessNodeFeatureManager.TryGetValue(addressNo, out feature))
                     {
                         int count = 0;
                         channelDataCount.TryGetValue(addressNo, out count);

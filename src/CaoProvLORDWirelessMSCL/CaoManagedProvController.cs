@@ -22,7 +22,7 @@ namespace CaoProvLORDWirelessMSCL
         private const string PARAM_CONN = "Conn";
         private const string PARAM_TIMEOUT = "Timeout";
         private const string PARAM_DATA_COLLECT_CYCLE = "DataCollectionCycle";
-        private const string PARAM_IS_BOROADCAST_SETTOIDLE = "IsBroadcastSetToIdle";
+        private const string PARAM_IS_BROADCAST_SETTOIDLE = "IsBroadcastSetToIdle";
 
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace CaoProvLORDWirelessMSCL
             long dataCollectionCycle = this.ParseCollectionCycleOption(bstrOption);
 
             //--------BraodcastSetToIdleコマンドの呼び出し有無をパースする
-            bool isBroadcastSetToIdle = this.ParseBoradcastSetToIdleOption(bstrOption);
+            bool isBroadcastSetToIdle = this.ParseBroadcastSetToIdleOption(bstrOption);
 
             //--------接続処理を呼び出す
             this.BaseStationFeature = new BasestationFeature(this.FireOnMessageEx);
@@ -384,19 +384,19 @@ namespace CaoProvLORDWirelessMSCL
             
         }
 
-        private bool ParseBoradcastSetToIdleOption(string optionString)
+        private bool ParseBroadcastSetToIdleOption(string optionString)
         {
 
             var parser = new OptionStringParser(optionString);
             bool retValue = true;
             int retInt = 1;
-            if (parser.ContainsKey(CaoManagedProvController.PARAM_IS_BOROADCAST_SETTOIDLE))
+            if (parser.ContainsKey(CaoManagedProvController.PARAM_IS_BROADCAST_SETTOIDLE))
             {
-                if (bool.TryParse(parser[CaoManagedProvController.PARAM_IS_BOROADCAST_SETTOIDLE], out retValue))
+                if (bool.TryParse(parser[CaoManagedProvController.PARAM_IS_BROADCAST_SETTOIDLE], out retValue))
                 {
                     return retValue;
                 }
-                if (int.TryParse(parser[CaoManagedProvController.PARAM_IS_BOROADCAST_SETTOIDLE], out retInt))
+                if (int.TryParse(parser[CaoManagedProvController.PARAM_IS_BROADCAST_SETTOIDLE], out retInt))
                 {
                     if (retInt == 0)
                     {
@@ -429,7 +429,7 @@ namespace CaoProvLORDWirelessMSCL
         private object BroadcastSetToIdle()
         {
             var retVals = new List<UInt16>();
-            var deviceStates = this.BaseStationFeature.BroadcasrSetToIdle(true);
+            var deviceStates = this.BaseStationFeature.BroadcastSetToIdle(true);
 
             if (deviceStates.Count == 0)
             {

@@ -12,9 +12,9 @@ namespace CaoProvLORDWirelessMSCL
         List<string> timeStamps;
         List<Object> collectDatas;
 
-        public ChannelDataInfo(byte chnnelNumber)
+        public ChannelDataInfo(byte channelNumber)
         {
-            this.ChannelNumber = chnnelNumber;
+            this.ChannelNumber = channelNumber;
             this.timeStamps = new List<string>();
             this.collectDatas = new List<object>();
         }

@@ -23,10 +23,10 @@ namespace CaoProvLORDWirelessMSCL
         #endregion
 
         private uint timeout = 300;
-        private bool isApplayConfig;
+        private bool isApplyConfig;
         private bool isEntry;
         private object diagnosticInfoLockObject = new object();
-        private object colletDataLockObject = new object();
+        private object collectDataLockObject = new object();
 
         #region Initializ/Create/Release
         public WirelessNodeFeature()
@@ -47,7 +47,7 @@ namespace CaoProvLORDWirelessMSCL
                 WirelessNodeConfig config = new WirelessNodeConfig();
                 config.sampleRate(sampleRate);
 
-                isApplayConfig = false;
+                isApplyConfig = false;
                 try
                 {
                     MSCLNode.applyConfig(config);
@@ -56,7 +56,7 @@ namespace CaoProvLORDWirelessMSCL
                 {
                     config.Dispose();
                 }
-                isApplayConfig = true;
+                isApplyConfig = true;
             }
         }
 
@@ -64,7 +64,7 @@ namespace CaoProvLORDWirelessMSCL
         {
             if (MSCLNode != null)
             {
-                if (isApplayConfig)
+                if (isApplyConfig)
                 {
                     try
                     {
@@ -271,7 +271,7 @@ namespace CaoProvLORDWirelessMSCL
         #region ChannelData/DiagnosticInfo/Client
         public object GetChannelData(byte channelNumber)
         {
-            lock (colletDataLockObject)
+            lock (collectDataLockObject)
             {
                 ChannelDataInfo result = null;
                 if (ChannelDataManager.TryGetValue(channelNumber, out result))
@@ -285,7 +285,7 @@ namespace CaoProvLORDWirelessMSCL
         public List<object> ExtractingChannelDatas(int dataSize)
         {
             List<object> ret = new List<object>();
-            lock (colletDataLockObject)
+            lock (collectDataLockObject)
             {
                 foreach (ChannelDataInfo cInfo in ChannelDataManager.Values)
                 {
@@ -302,7 +302,7 @@ namespace CaoProvLORDWirelessMSCL
 
         public bool TryAddChannel(byte channelNumber)
         {
-            lock (colletDataLockObject)
+            lock (collectDataLockObject)
             {
                 if (!ChannelDataManager.ContainsKey(channelNumber))
                 {
@@ -315,7 +315,7 @@ namespace CaoProvLORDWirelessMSCL
 
         public void DeleteChannel(byte channelNumber)
         {
-            lock (colletDataLockObject)
+            lock (collectDataLockObject)
             {
                 ChannelDataManager.Remove(channelNumber);
             }
@@ -327,7 +327,7 @@ namespace CaoProvLORDWirelessMSCL
         {
             try
             {
-                isEntry = basestationFeature.EntrySyncSampling(AddressNo, out isApplayConfig);
+                isEntry = basestationFeature.EntrySyncSampling(AddressNo, out isApplyConfig);
             }
             catch (Exception e)
             {
@@ -363,7 +363,7 @@ namespace CaoProvLORDWirelessMSCL
 
         void SetOneChannelData(string timeStamp, WirelessDataPoint data)
         {
-            lock (colletDataLockObject)
+            lock (collectDataLockObject)
             {
                 ChannelDataInfo result;
                 if (ChannelDataManager.TryGetValue(data.channelNumber(), out result))

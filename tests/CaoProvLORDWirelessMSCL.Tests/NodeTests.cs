@@ -96,7 +96,7 @@ namespace CaoProvLORDWirelessMSCL.Tests
             node.Dispose();
 
             Assert.Equal(0f, controller.AddVariable("@NETWORKCAPACITY", "").Value);
-            Assert.Empty(controller.BaseStationFeature.WirelessNodeFeatureManeger);
+            Assert.Empty(controller.BaseStationFeature.WirelessNodeFeatureManager);
             controller.AddExtension("Node1", "AddressNo=1");
             controller.Disconnect();
         }
