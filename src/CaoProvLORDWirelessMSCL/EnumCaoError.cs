@@ -38,17 +38,17 @@ namespace CaoProvLORDWirelessMSCL
         /// <summary>
         /// ChannelNoオプションの指定なし
         /// </summary>
-        CaoErrorAppointedParameterNotFound = Errors.HRES_EXT_CHANNLENO_OPTION_NOT,
+        CaoErrorAppointedParameterNotFound = Errors.HRES_EXT_CHANNELNO_OPTION_NOT,
 
         /// <summary>
         /// ChannelNoオプションが数値でない
         /// </summary>
-        CaoErrorInvalidVariableOption = Errors.HRES_EXT_CHANNLENO_OPTION_OVER,
+        CaoErrorInvalidVariableOption = Errors.HRES_EXT_CHANNELNO_OPTION_OVER,
 
         /// <summary>
         /// ChannelNoが使用済み
         /// </summary>
-        CaoErrorInvalidVariableName = Errors.HRES_EXT_CHANNLENO_OPTION_EXISTS,
+        CaoErrorInvalidVariableName = Errors.HRES_EXT_CHANNELNO_OPTION_EXISTS,
 
         /// <summary>
         /// 引数が不正（E_INVALIDARG）

@@ -52,7 +52,7 @@ namespace ConnOptParser
             @" ^(?<Type>{0}|{1}|{2}) : (?<DstAddr>{3})
                       (:(?<DstPort>{4})
                       (:(?<SrcAddr>{3})
-                      (:(?<SrdPort>{4}))?)?)?$",
+                      (:(?<SrcPort>{4}))?)?)?$",
             LSTR_ETH, LSTR_TCP, LSTR_UDP, STR_REGEX_IP, STR_REGEX_NUM);
         private static readonly string STR_REGEX_COM = string.Format(
             @" ^com : (?<Port>{0})
@@ -88,7 +88,7 @@ namespace ConnOptParser
         private static readonly uint PARAM_COM_PARITY = 0x00000004;
         private static readonly uint PARAM_COM_DATABIT = 0x00000008;
         private static readonly uint PARAM_COM_STOPBIT = 0x00000010;
-        private static readonly uint PARAM_COM_FLAW = 0x00000020;
+        private static readonly uint PARAM_COM_FLOW = 0x00000020;
         private static readonly uint PARAM_ETH_MASK = 0x0000ff00;
         private static readonly uint PARAM_ETH_DESTIP = 0x00000100;
         private static readonly uint PARAM_ETH_DESTPORT = 0x00000200;
@@ -213,14 +213,14 @@ namespace ConnOptParser
         /// <p>指定可能値オーバーは、OverflowException 例外をスローする</p>
         /// <p>※指定可能値ですが不正値の場合は、正しいかどうか判定不能のため、プロバイダ側で判定する。</p>
         /// </summary>
-        /// <param name="bstrSorce">接続オプション文字列</param>
+        /// <param name="bstrSource">接続オプション文字列</param>
         /// <param name="defParam">接続パラメータのデフォルト値、指定しなければ上書きしない</param>
         /// <returns>指定の接続オプション内容を反映したパラメータ</returns>
-        public static ParamConn GetConnectOption(string bstrSorce, ParamConn defParam = null)
+        public static ParamConn GetConnectOption(string bstrSource, ParamConn defParam = null)
         {
-            OptionStringParser paser = new OptionStringParser(bstrSorce);
-            System.Console.Write(paser["DevID"].ToString());
-            return GetConnectOption(paser, defParam);
+            OptionStringParser parser = new OptionStringParser(bstrSource);
+            System.Console.Write(parser["DevID"].ToString());
+            return GetConnectOption(parser, defParam);
         }
 
         #region 内部関数
@@ -289,7 +289,7 @@ namespace ConnOptParser
                     flag |= PARAM_ETH_SRCIP;
                 }
 
-                string strSrcPort = m.Groups["SrdPort"].Value;
+                string strSrcPort = m.Groups["SrcPort"].Value;
                 if (!string.IsNullOrEmpty(strSrcPort))
                 {
                     int iSrcPort;
@@ -391,7 +391,7 @@ namespace ConnOptParser
                         throw new OverflowException();
                     }
                     pic.Flow = (Handshake)flow;
-                    flag = flag | PARAM_COM_FLAW;
+                    flag = flag | PARAM_COM_FLOW;
                 }
                 return pic;    // 成功したら
             }
