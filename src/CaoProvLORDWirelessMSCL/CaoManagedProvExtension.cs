@@ -67,7 +67,7 @@ namespace CaoProvLORDWirelessMSCL
             WirelessNodeFeature.Initialize(BaseStationFeature.MSCLBaseStation, addressNo, BaseStationFeature.Timeout, containsSampling, wirelessSampleRate);
             if (!BaseStationFeature.TryAddWirelessNode(addressNo, WirelessNodeFeature))
             {
-                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorDesktopDeviceAlreadyExists);
+                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorDeviceAlreadyExists);
             }
             try
             {
@@ -243,7 +243,7 @@ namespace CaoProvLORDWirelessMSCL
             }
             else
             {
-                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorRequiredParameterDefault);
+                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorRequiredParameterNotFound);
             }
             return addressNo;
         }

@@ -41,7 +41,7 @@ namespace CaoProvLORDWirelessMSCL
             }
             if (!WirelessNode.TryAddChannel(channelNo))
             {
-                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorInvalidVariableName);
+                Marshal.ThrowExceptionForHR((int)EnumCaoError.CaoErrorChannelAlreadyExists);
 
             }
         }

@@ -8,7 +8,7 @@ namespace CaoProvLORDWirelessMSCL
         /// <summary>
         /// AddressNoオプションの指定なし
         /// </summary>
-        CaoErrorRequiredParameterDefault = Errors.HRES_CTR_ADDRESSNO_OPTION_NOT,
+        CaoErrorRequiredParameterNotFound = Errors.HRES_CTR_ADDRESSNO_OPTION_NOT,
 
         /// <summary>
         /// AddressNoオプションが数値でない
@@ -18,7 +18,7 @@ namespace CaoProvLORDWirelessMSCL
         /// <summary>
         /// 無線子機が追加済み
         /// </summary>
-        CaoErrorDesktopDeviceAlreadyExists = Errors.HRES_CTR_ADDRESSNO_OPTION_EXISTS,
+        CaoErrorDeviceAlreadyExists = Errors.HRES_CTR_ADDRESSNO_OPTION_EXISTS,
 
         /// <summary>
         /// Samplingオプションが不正
@@ -48,7 +48,7 @@ namespace CaoProvLORDWirelessMSCL
         /// <summary>
         /// ChannelNoが使用済み
         /// </summary>
-        CaoErrorInvalidVariableName = Errors.HRES_EXT_CHANNELNO_OPTION_EXISTS,
+        CaoErrorChannelAlreadyExists = Errors.HRES_EXT_CHANNELNO_OPTION_EXISTS,
 
         /// <summary>
         /// 引数が不正（E_INVALIDARG）

@@ -35,14 +35,14 @@ namespace CaoProvLORDWirelessMSCL
             ChannelDataManager = new Dictionary<byte, ChannelDataInfo>();
         }
 
-        public void Initialize(BaseStation baseStation, uint address, uint timeout, bool isDefaultSampleRate, WirelessTypes.WirelessSampleRate sampleRate)
+        public void Initialize(BaseStation baseStation, uint address, uint timeout, bool containsSampleRate, WirelessTypes.WirelessSampleRate sampleRate)
         {
             MSCLNode = new WirelessNode(address, baseStation);
             AddressNo = address;
 
             this.timeout = timeout;
 
-            if (isDefaultSampleRate)
+            if (containsSampleRate)
             {
                 WirelessNodeConfig config = new WirelessNodeConfig();
                 config.sampleRate(sampleRate);
