@@ -247,14 +247,12 @@ namespace CaoProvLORDWirelessMSCL
         ///   <returns></returns>
         private bool ConnectBaseStation(Connection connection)
         {
-            bool isConnect = false;
-
             // ベースステーションに接続する
             this.MSCLBaseStation = new BaseStation(connection, this.Timeout);
             connection.Dispose();
 
             // ベースステーションのPing
-            isConnect = this.MSCLBaseStation.ping();
+            bool isConnect = this.MSCLBaseStation.ping();
             if (isConnect)
             {
                 // ブロードキャストIDE
@@ -788,7 +786,7 @@ namespace CaoProvLORDWirelessMSCL
             foreach (DataSweep iterator in dataSweeps)
             {
                 var addressNo = iterator.nodeAddress();
-                if (outputCount.ContainsKey(iterator.nodeAddress()))
+                if (outputCount.ContainsKey(addressNo))
                 {
                     outputCount[addressNo]++;
                 }
@@ -842,11 +840,11 @@ namespace CaoProvLORDWirelessMSCL
             {
                 // TCP/IP接続
                 case ConnType.TCP:
-                    return string.Format("{0}", connectInfo.EthConnectInfo.DestIP.ToString());
+                    return connectInfo.EthConnectInfo.DestIP.ToString();
 
                 // COM接続
                 case ConnType.COM:
-                    return string.Format("COM{0}", connectInfo.SerialConnectInfo.ComPortNo.ToString());
+                    return string.Format("COM{0}", connectInfo.SerialConnectInfo.ComPortNo);
 
                 // その他
                 default:

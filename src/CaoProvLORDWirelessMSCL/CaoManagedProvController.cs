@@ -154,8 +154,7 @@ namespace CaoProvLORDWirelessMSCL
             //--------接続処理を呼び出す
             this.BaseStationFeature = new BasestationFeature(this.FireOnMessageEx);
 
-            bool ret = false;
-            ret = this.BaseStationFeature.Connect(connInf, timeout, isBroadcastSetToIdle);
+            bool ret = this.BaseStationFeature.Connect(connInf, timeout, isBroadcastSetToIdle);
 
             if (ret)
             {
@@ -279,15 +278,15 @@ namespace CaoProvLORDWirelessMSCL
 
         public override object get_VariableNames(string bstrOption)
         {
-            List<string> List = new List<string>();
+            List<string> list = new List<string>();
             foreach (SystemVariableInfo variableInfo in this.systemVariableMap.Keys)
             {
                 if (variableInfo.ParentObject == ParentObjectType.Controller)
                 {
-                    List.Add(variableInfo.Name);
+                    list.Add(variableInfo.Name);
                 }
             }
-            return List.ToArray();
+            return list.ToArray();
         }
 
 
@@ -517,7 +516,7 @@ namespace CaoProvLORDWirelessMSCL
         {
             try
             {
-                base.FireOnMessage((CaoManagedProvMessageBase)message, 65536);
+                base.FireOnMessage(message, 65536);
                 message.Dispose();
             }
             catch

@@ -57,7 +57,7 @@ namespace CaoProvLORDWirelessMSCL
         {
             uint addressNo = this.ParseAddressNoOption(bstrOption);
             bool containsSampling = this.ContainsSamplingOption(bstrOption);
-            mscl.WirelessTypes.WirelessSampleRate wirelessSampleRate = (mscl.WirelessTypes.WirelessSampleRate)116;
+            mscl.WirelessTypes.WirelessSampleRate wirelessSampleRate = mscl.WirelessTypes.WirelessSampleRate.sampleRate_1Hz;
             if (containsSampling)
             {
                 wirelessSampleRate = this.ParseSamplingOption(bstrOption);
@@ -257,7 +257,7 @@ namespace CaoProvLORDWirelessMSCL
         private mscl.WirelessTypes.WirelessSampleRate ParseSamplingOption(string optionString)
         {
             OptionStringParser parser = new OptionStringParser(optionString);
-            mscl.WirelessTypes.WirelessSampleRate wirelessSampleRate = (mscl.WirelessTypes.WirelessSampleRate)116;
+            mscl.WirelessTypes.WirelessSampleRate wirelessSampleRate = mscl.WirelessTypes.WirelessSampleRate.sampleRate_1Hz;
             if (parser.ContainsKey(PARAM_SAMPLING))
             {
                 int rate = 0;

@@ -139,7 +139,7 @@ namespace CaoProvLORDWirelessMSCL
 
         protected override CaoManagedProvVariableBase CreateVariable(string name, string option)
         {
-            return new global::CaoProvLORDWirelessMSCL.CaoManagedProvVariable();
+            return new CaoManagedProvVariable();
         }
         #endregion
 

@@ -9,7 +9,7 @@ namespace CaoProvLORDWirelessMSCL
 {
     [Serializable()]
     [ComVisibleAttribute(false)]
-    public class CaoManagedProvTask : ORiN2.ManagedCaoProvBase.CaoManagedProvTaskBase
+    public class CaoManagedProvTask : CaoManagedProvTaskBase
     {
         #region タスク
 
@@ -83,7 +83,7 @@ namespace CaoProvLORDWirelessMSCL
         #endregion
 
         #region システムメソッド
-        protected override void FinalInitialize(string bstrName, string bstrOption, ORiN2.ManagedCaoProvBase.CaoManagedProvBase parent)
+        protected override void FinalInitialize(string bstrName, string bstrOption, CaoManagedProvBase parent)
         {
             throw new NotImplementedException("The method or operation is not implemented.");
         }

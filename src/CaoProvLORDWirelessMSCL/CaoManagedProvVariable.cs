@@ -11,7 +11,7 @@ namespace CaoProvLORDWirelessMSCL
     {
         private AbstractAccesser accesser;
 
-        protected override void FinalInitialize(string bstrName, string bstrOption, ORiN2.ManagedCaoProvBase.CaoManagedProvBase parent)
+        protected override void FinalInitialize(string bstrName, string bstrOption, CaoManagedProvBase parent)
         {
             if (parent is CaoManagedProvController)
             {

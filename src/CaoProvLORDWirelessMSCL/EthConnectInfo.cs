@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 
 namespace CaoProvLORDWirelessMSCL
@@ -23,7 +24,7 @@ namespace CaoProvLORDWirelessMSCL
         public void SetConnectOption(ConnOptParser.ParamConnEth tcpParam)
         {
             this.DestIP = tcpParam.DestIP;
-            this.DestPort = ushort.Parse(tcpParam.DestPort.ToString());
+            this.DestPort = Convert.ToUInt16(tcpParam.DestPort);
         }
     }
 }

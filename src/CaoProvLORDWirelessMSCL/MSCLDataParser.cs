@@ -291,9 +291,8 @@ namespace CaoProvLORDWirelessMSCL
         {
             List<object> rfSweepObjList = new List<object>();
             
-            foreach (var kvp in rfSweep)
+            foreach (KeyValuePair<uint, short> pair in rfSweep)
             {
-                KeyValuePair<uint, short> pair = (KeyValuePair<uint, short>)kvp;
                 List<object> tempObj = new List<object>();
                 tempObj.Add(pair.Key);
                 tempObj.Add(pair.Value);

@@ -1,4 +1,3 @@
-using System;
 using ORiN2.ManagedCaoProvBase;
 
 namespace CaoProvLORDWirelessMSCL
@@ -10,9 +9,8 @@ namespace CaoProvLORDWirelessMSCL
         /// </summary>
         private static void Main(string[] args)
         {
-            Type compType = typeof(CaoManagedProvController);
-            ORiN2.ManagedCaoProvBase.ExeCOMServer.Initialize(compType);
-            ORiN2.ManagedCaoProvBase.ExeCOMServer.Instance.Run();
+            ExeCOMServer.Initialize(typeof(CaoManagedProvController));
+            ExeCOMServer.Instance.Run();
         }
     }
 }

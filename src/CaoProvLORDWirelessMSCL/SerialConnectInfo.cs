@@ -1,3 +1,5 @@
+using System;
+
 namespace CaoProvLORDWirelessMSCL
 {
     /// <summary>
@@ -18,10 +20,10 @@ namespace CaoProvLORDWirelessMSCL
         public void SetConnectOption(ConnOptParser.ParamConnCom comParam)
         {
             // ポートNo
-            this.ComPortNo = uint.Parse(comParam.PortNo.ToString());
+            this.ComPortNo = Convert.ToUInt32(comParam.PortNo);
 
             // ボーレート
-            this.BaudRate = uint.Parse(comParam.BaudRate.ToString());
+            this.BaudRate = Convert.ToUInt32(comParam.BaudRate);
         }
     }
 }

@@ -211,9 +211,8 @@ namespace CaoProvLORDWirelessMSCL
         /// <returns>成否</returns>
         public bool Ping()
         {
-            bool ret = false;
             PingResponse response = this.MSCLNode.ping();
-            ret = response.success();
+            bool ret = response.success();
             response.Dispose();
             return ret;
         }
@@ -227,8 +226,7 @@ namespace CaoProvLORDWirelessMSCL
             ChannelMask mask = this.MSCLNode.getActiveChannels();
             for (byte i = 1; i <= ChannelMask.MAX_CHANNELS; i++)
             {
-                bool e = mask.enabled(i);
-                if (e)
+                if (mask.enabled(i))
                 {
                     ret.Add(i);
                 }

@@ -219,7 +219,7 @@ namespace ConnOptParser
         public static ParamConn GetConnectOption(string bstrSource, ParamConn defParam = null)
         {
             OptionStringParser parser = new OptionStringParser(bstrSource);
-            System.Console.Write(parser["DevID"].ToString());
+            Console.Write(parser["DevID"].ToString());
             return GetConnectOption(parser, defParam);
         }
 
@@ -239,7 +239,7 @@ namespace ConnOptParser
             string strOption = strOpt.Trim();
 
             /*============================================ Eth/TCP/UDP 接続パース */
-            System.Text.RegularExpressions.Match m = REGEX_ETH.Match(strOption);
+            Match m = REGEX_ETH.Match(strOption);
             if (m.Success)
             {
                 flag = flag | PARAM_COM_MASK;
